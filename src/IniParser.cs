@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Specialized;
+using System.Text.RegularExpressions;
+
+namespace InstalledPrograms
+{
+    /// <summary>
+    /// Splits arguments into switch/value pairs; later duplicates of a switch are ignored and the
+    /// first value is kept.
+    /// </summary>
+    internal class IniParser
+    {
+        private StringDictionary NameValueCollection;
+
+        public IniParser(string[] CommandlineArgs)
+        {
+            try
+            {
+                NameValueCollection = new StringDictionary();
+
+                Regex Parts = new Regex(StringResources.GetString(2559),
+                    RegexOptions.Compiled | RegexOptions.IgnoreCase);
+                Regex Trim = new Regex(StringResources.GetString(2584),
+                    RegexOptions.Compiled | RegexOptions.IgnoreCase);
+                string LastValue = null;
+                foreach (var Chunk in CommandlineArgs)
+                {
+                    // Splits into at most three pieces: one piece is a bare value, two a switch
+                    // alone, three a switch with an inline value.
+                    string[] Pieces = Parts.Split(Chunk, 3);
+                    switch (Pieces.Length)
+                    {
+                        case 1:
+                            // A bare value is appended to the previous switch only if that switch
+                            // already holds a value.
+                            if (LastValue != null)
+                            {
+                                if (NameValueCollection.ContainsKey(LastValue))
+                                {
+                                    Pieces[0] = Trim.Replace(Pieces[0], StringResources.GetString(2619));
+                                    NameValueCollection[LastValue] += StringResources.GetString(2624) + Pieces[0];
+                                }
+                            }
+
+                            break;
+                        case 2:
+                            // A switch with no value is recorded with a default value when the
+                            // next switch appears.
+                            if (LastValue != null && !NameValueCollection.ContainsKey(LastValue))
+                            {
+                                NameValueCollection.Add(LastValue, StringResources.GetString(2627));
+                            }
+
+                            LastValue = Pieces[1];
+                            break;
+                        case 3:
+                            if (LastValue != null)
+                            {
+                                if (!NameValueCollection.ContainsKey(LastValue))
+                                {
+                                    NameValueCollection.Add(LastValue, StringResources.GetString(2627));
+                                }
+                            }
+
+                            LastValue = Pieces[1];
+                            if (!NameValueCollection.ContainsKey(LastValue))
+                            {
+                                Pieces[2] = Trim.Replace(Pieces[2], StringResources.GetString(2619));
+                                NameValueCollection.Add(LastValue, Pieces[2]);
+                            }
+
+                            break;
+                        default:
+                            continue;
+                    }
+                }
+
+                // Records the final switch if the loop ended before it got a value.
+                if (LastValue != null)
+                {
+                    if (!NameValueCollection.ContainsKey(LastValue))
+                    {
+                        NameValueCollection.Add(LastValue, StringResources.GetString(2627));
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public string this[string Param]
+        {
+            get
+            {
+                try
+                {
+                    if (NameValueCollection == null)
+                    {
+                        NameValueCollection = new StringDictionary();
+                    }
+
+                    // StringDictionary returns null for a missing key, which checkargs treats as
+                    // absent; keys are matched case-insensitively.
+                    return NameValueCollection[Param];
+                }
+                catch (Exception)
+                {
+                    return "";
+                }
+            }
+        }
+    }
+}
