@@ -40,7 +40,7 @@ static char *trim(char *text)
 int GetPrivateProfileString(const char *section, const char *key, const char *def,
                             char *buffer, int size, const char *fileName)
 {
-    static char line[4096];
+    char line[4096];
     const char *value = def ? def : "";
     int inSection = 0;
     int found = 0;
