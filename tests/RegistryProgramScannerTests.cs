@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Win32;
 using Xunit;
 
@@ -59,19 +60,14 @@ namespace InstalledPrograms.Tests
             AddEntry("dup-one", "dup", "\"/one\"", S(927));
             AddEntry("dup-two", "dup", "\"/two\"", S(927));
 
-            string First = null;
+            string First;
             using (RegistryKey Uninstall = TestRegistry.LocalMachine.OpenSubKey(S(573)))
             {
-                foreach (string Name in Uninstall.GetSubKeyNames())
-                {
-                    if (Name == "dup-one" || Name == "dup-two")
-                    {
-                        First = First ?? (Name == "dup-one" ? "\"/one\"" : "\"/two\"");
-                    }
-                }
+                First = Uninstall.GetSubKeyNames().First(Name => Name == "dup-one" || Name == "dup-two");
             }
 
-            Assert.Equal(First, RegistryProgramScanner.GetInstalledPrograms()["dup"].UninstallCommand);
+            Assert.Equal(First == "dup-one" ? "\"/one\"" : "\"/two\"",
+                RegistryProgramScanner.GetInstalledPrograms()["dup"].UninstallCommand);
         }
 
         [Fact]
