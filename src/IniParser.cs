@@ -31,14 +31,18 @@ namespace InstalledPrograms
                     switch (Pieces.Length)
                     {
                         case 1:
-                            // A bare value is appended to the previous switch only if that switch
-                            // already holds a value.
+                            // A bare value becomes the value of a previous switch given alone, or
+                            // is appended when that switch already holds a value.
                             if (LastValue != null)
                             {
+                                Pieces[0] = Trim.Replace(Pieces[0], StringResources.GetString(2619));
                                 if (NameValueCollection.ContainsKey(LastValue))
                                 {
-                                    Pieces[0] = Trim.Replace(Pieces[0], StringResources.GetString(2619));
                                     NameValueCollection[LastValue] += StringResources.GetString(2624) + Pieces[0];
+                                }
+                                else
+                                {
+                                    NameValueCollection.Add(LastValue, Pieces[0]);
                                 }
                             }
 

@@ -43,6 +43,15 @@ namespace InstalledPrograms.Tests
         }
 
         [Fact]
+        public void BareValue_AfterASwitchAlone_IsThatSwitchsValue()
+        {
+            IniParser Parser = new IniParser(new[] { S(2559) + "key", "value", S(2559) + "flag" });
+
+            Assert.Equal("value", Parser["key"]);
+            Assert.Equal(S(2627), Parser["flag"]);
+        }
+
+        [Fact]
         public void BareSwitch_GetsTheDefaultValue()
         {
             IniParser Parser = new IniParser(new[] { S(2559) + "flag", S(2559) + "key" + S(2559) + "value" });
