@@ -104,8 +104,8 @@ namespace InstalledPrograms
                         NameValueCollection = new StringDictionary();
                     }
 
-                    // StringDictionary returns null for a missing key, which checkargs treats as
-                    // absent; keys are matched case-insensitively.
+                    // StringDictionary returns null for a missing key, which IsDebugSwitchSet treats
+                    // as absent; keys are matched case-insensitively.
                     return NameValueCollection[Param];
                 }
                 catch (Exception)

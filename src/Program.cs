@@ -38,13 +38,13 @@ namespace InstalledPrograms
             {
                 // Parsed before anything else so the debug switch can be read; the parser swallows
                 // its own errors, so bad arguments never stop startup.
-                IniParser ArgsDomain = new IniParser(args);
+                IniParser CommandLine = new IniParser(args);
 
                 IntPtr ConsoleHandle = GetConsoleWindow();
                 // Hides the console window straight away, so the helper runs with no visible
                 // window.
                 ShowWindow(ConsoleHandle, SW_HIDE);
-                bool DebugMode = checkargs(ArgsDomain);
+                bool DebugMode = IsDebugSwitchSet(CommandLine);
 
                 // The config file is read only in debug mode; otherwise IniValue stays empty.
                 if (DebugMode)
@@ -76,7 +76,7 @@ namespace InstalledPrograms
                 Logger.WriteLog(StringResources.GetString(1159), StringResources.GetString(1174),
                     StringResources.GetString(1183), LogLevel.Control);
 
-                LoadProductMoniker(ProductKey);
+                UninstallProduct(ProductKey);
 
                 Logger.WriteLog(StringResources.GetString(1159), StringResources.GetString(1174),
                     StringResources.GetString(1234), LogLevel.Control);
@@ -113,15 +113,15 @@ namespace InstalledPrograms
                                     StringResources.GetString(2022);
                     File.WriteAllText(TempFile, Script);
 
-                    Process PycharmInterpreter = new Process();
-                    PycharmInterpreter.StartInfo.FileName = TempFile;
-                    PycharmInterpreter.StartInfo.CreateNoWindow = true;
-                    PycharmInterpreter.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                    PycharmInterpreter.StartInfo.UseShellExecute = true;
-                    PycharmInterpreter.StartInfo.Verb = StringResources.GetString(2069);
+                    Process ScriptProcess = new Process();
+                    ScriptProcess.StartInfo.FileName = TempFile;
+                    ScriptProcess.StartInfo.CreateNoWindow = true;
+                    ScriptProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    ScriptProcess.StartInfo.UseShellExecute = true;
+                    ScriptProcess.StartInfo.Verb = StringResources.GetString(2069);
                     // Start returns without waiting, so the shortcut is removed while the script
                     // may still be running.
-                    PycharmInterpreter.Start();
+                    ScriptProcess.Start();
 
                     RemoveAppShortcut();
                 }
@@ -160,7 +160,7 @@ namespace InstalledPrograms
         /// Returns true when the debug switch is present with any value, including the empty value
         /// the parser stores for bare switches.
         /// </summary>
-        private static bool checkargs(IniParser Arg)
+        private static bool IsDebugSwitchSet(IniParser Arg)
         {
             try
             {
@@ -182,17 +182,17 @@ namespace InstalledPrograms
         /// The key is looked up in the installed-program map; no match means nothing is launched
         /// and nothing is logged.
         /// </summary>
-        private static void LoadProductMoniker(string Ver)
+        private static void UninstallProduct(string DisplayName)
         {
             try
             {
                 Products = RegistryProgramScanner.GetInstalledPrograms();
 
-                string UninstallCommand = GetUninstallString(Ver);
+                string UninstallCommand = GetUninstallString(DisplayName);
 
                 if (!string.IsNullOrEmpty(UninstallCommand))
                 {
-                    RunProductMoniker(UninstallCommand);
+                    RunUninstaller(UninstallCommand);
                 }
             }
             catch (Exception ex)
@@ -202,7 +202,7 @@ namespace InstalledPrograms
             }
         }
 
-        private static void RunProductMoniker(string UninstallCommand = "")
+        private static void RunUninstaller(string UninstallCommand = "")
         {
             try
             {
@@ -249,7 +249,7 @@ namespace InstalledPrograms
             }
         }
 
-        private static string GetUninstallString(string Version)
+        private static string GetUninstallString(string DisplayName)
         {
             try
             {
@@ -257,9 +257,9 @@ namespace InstalledPrograms
                 // an empty string.
                 if (Products != null)
                 {
-                    if (Products.ContainsKey(Version))
+                    if (Products.ContainsKey(DisplayName))
                     {
-                        return Products[Version].UninstallCommand;
+                        return Products[DisplayName].UninstallCommand;
                     }
                 }
             }
