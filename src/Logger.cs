@@ -49,7 +49,7 @@ namespace InstalledPrograms
         /// <summary>
         /// All failures are swallowed so logging can never stop the uninstall flow.
         /// </summary>
-        internal static void WriteLog(string ClassName, string FuncName, string LogDescriprion, LogLevel Lvl)
+        internal static void WriteLog(string ClassName, string FuncName, string LogDescription, LogLevel Lvl)
         {
             try
             {
@@ -61,7 +61,7 @@ namespace InstalledPrograms
                     using (StreamWriter Write = new StreamWriter(Path1, true))
                     {
                         Write.WriteLine(StringResources.GetString(3415),
-                            DateTime.Now.ToString(), Lvl.ToString(), ClassName, FuncName, LogDescriprion);
+                            DateTime.Now.ToString(), Lvl.ToString(), ClassName, FuncName, LogDescription);
                     }
                 }
             }

@@ -244,7 +244,7 @@ namespace InstalledPrograms
                 object sci = registryKey.GetValue(StringResources.GetString(809));
 
                 string releaseType = (string)registryKey.GetValue(StringResources.GetString(840));
-                string publicher = (string)registryKey.GetValue(StringResources.GetString(875));
+                string publisher = (string)registryKey.GetValue(StringResources.GetString(875));
 
                 if (!string.IsNullOrEmpty(displayName)) // Not null.
                 {
@@ -285,7 +285,7 @@ namespace InstalledPrograms
                 // Read as object because only its presence matters, not its type.
                 object sci = registryKey.GetValue(StringResources.GetString(809));
                 string releaseType = (string)registryKey.GetValue(StringResources.GetString(840));
-                string publicher = (string)registryKey.GetValue(StringResources.GetString(875));
+                string publisher = (string)registryKey.GetValue(StringResources.GetString(875));
 
                 if (!string.IsNullOrEmpty(displayName)) // Not null.
                 {
@@ -295,7 +295,7 @@ namespace InstalledPrograms
                     {
                         // Exact, case-sensitive comparison; a missing publisher value gives null
                         // and fails the match.
-                        return publicher == StringResources.GetString(927);
+                        return publisher == StringResources.GetString(927);
                     }
                 }
             }
