@@ -10,13 +10,13 @@ namespace InstalledPrograms
     /// </summary>
     internal class IniParser
     {
-        private StringDictionary NameValueCollection;
+        private StringDictionary Parameters;
 
         public IniParser(string[] CommandlineArgs)
         {
             try
             {
-                NameValueCollection = new StringDictionary();
+                Parameters = new StringDictionary();
 
                 Regex Parts = new Regex(StringResources.GetString(2559),
                     RegexOptions.Compiled | RegexOptions.IgnoreCase);
@@ -36,13 +36,13 @@ namespace InstalledPrograms
                             if (LastValue != null)
                             {
                                 Pieces[0] = Trim.Replace(Pieces[0], StringResources.GetString(2619));
-                                if (NameValueCollection.ContainsKey(LastValue))
+                                if (Parameters.ContainsKey(LastValue))
                                 {
-                                    NameValueCollection[LastValue] += StringResources.GetString(2624) + Pieces[0];
+                                    Parameters[LastValue] += StringResources.GetString(2624) + Pieces[0];
                                 }
                                 else
                                 {
-                                    NameValueCollection.Add(LastValue, Pieces[0]);
+                                    Parameters.Add(LastValue, Pieces[0]);
                                 }
                             }
 
@@ -50,9 +50,9 @@ namespace InstalledPrograms
                         case 2:
                             // A switch with no value is recorded with a default value when the
                             // next switch appears.
-                            if (LastValue != null && !NameValueCollection.ContainsKey(LastValue))
+                            if (LastValue != null && !Parameters.ContainsKey(LastValue))
                             {
-                                NameValueCollection.Add(LastValue, StringResources.GetString(2627));
+                                Parameters.Add(LastValue, StringResources.GetString(2627));
                             }
 
                             LastValue = Pieces[1];
@@ -60,17 +60,17 @@ namespace InstalledPrograms
                         case 3:
                             if (LastValue != null)
                             {
-                                if (!NameValueCollection.ContainsKey(LastValue))
+                                if (!Parameters.ContainsKey(LastValue))
                                 {
-                                    NameValueCollection.Add(LastValue, StringResources.GetString(2627));
+                                    Parameters.Add(LastValue, StringResources.GetString(2627));
                                 }
                             }
 
                             LastValue = Pieces[1];
-                            if (!NameValueCollection.ContainsKey(LastValue))
+                            if (!Parameters.ContainsKey(LastValue))
                             {
                                 Pieces[2] = Trim.Replace(Pieces[2], StringResources.GetString(2619));
-                                NameValueCollection.Add(LastValue, Pieces[2]);
+                                Parameters.Add(LastValue, Pieces[2]);
                             }
 
                             break;
@@ -82,9 +82,9 @@ namespace InstalledPrograms
                 // Records the final switch if the loop ended before it got a value.
                 if (LastValue != null)
                 {
-                    if (!NameValueCollection.ContainsKey(LastValue))
+                    if (!Parameters.ContainsKey(LastValue))
                     {
-                        NameValueCollection.Add(LastValue, StringResources.GetString(2627));
+                        Parameters.Add(LastValue, StringResources.GetString(2627));
                     }
                 }
             }
@@ -99,14 +99,14 @@ namespace InstalledPrograms
             {
                 try
                 {
-                    if (NameValueCollection == null)
+                    if (Parameters == null)
                     {
-                        NameValueCollection = new StringDictionary();
+                        Parameters = new StringDictionary();
                     }
 
                     // StringDictionary returns null for a missing key, which IsDebugSwitchSet treats
                     // as absent; keys are matched case-insensitively.
-                    return NameValueCollection[Param];
+                    return Parameters[Param];
                 }
                 catch (Exception)
                 {
