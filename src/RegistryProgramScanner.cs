@@ -14,8 +14,8 @@ namespace InstalledPrograms
         /// Iterate registry information.
         /// </summary>
         /// <param name="registryKey">The registry key.</param>
-        /// <param name="rkInformationDic">The rk information dic.</param>
-        private static void ReadRegistryInformationInLCM(RegistryKey registryKey, Dictionary<string, InstalledProgram> rkInformationDic)
+        /// <param name="programs">The programs read so far, keyed by display name.</param>
+        private static void ReadRegistryInformationInLCM(RegistryKey registryKey, Dictionary<string, InstalledProgram> programs)
         {
             // Any failure while walking the subkeys is logged and ends the walk, so entries
             // already added stay in the dictionary and the rest are skipped.
@@ -42,11 +42,11 @@ namespace InstalledPrograms
 
                             // The display name is the key, so when two entries share a name the
                             // first one enumerated wins and later ones are dropped silently.
-                            if (!rkInformationDic.ContainsKey(displayName))
+                            if (!programs.ContainsKey(displayName))
                             {
                                 // Replace cannot hit null here because the filter already required
                                 // a non-empty uninstall command.
-                                rkInformationDic.Add(
+                                programs.Add(
                                     key: displayName,
                                     value: new InstalledProgram()
                                     {
@@ -77,11 +77,11 @@ namespace InstalledPrograms
 
             try
             {
-                // OpenSubKey returns null when the key is absent; GetRkInformationDic handles that
-                // case.
+                // OpenSubKey returns null when the key is absent; GetApplicationGroupNames handles
+                // that case.
                 using (RegistryKey lKm = Registry.LocalMachine.OpenSubKey(StringResources.GetString(296)))
                 {
-                    applicationNames.AddRange(GetRkInformationDic(lKm));
+                    applicationNames.AddRange(GetApplicationGroupNames(lKm));
                 }
             }
             catch (Exception ex)
@@ -93,9 +93,9 @@ namespace InstalledPrograms
         }
 
         /// <summary>
-        /// Gets the rk information dic.
+        /// Gets the subkey names of the application group under root.
         /// </summary>
-        private static List<string> GetRkInformationDic(RegistryKey root)
+        private static List<string> GetApplicationGroupNames(RegistryKey root)
         {
             try
             {
@@ -146,7 +146,7 @@ namespace InstalledPrograms
         /// Stops at the first filtered entry whose display name equals the argument exactly, using
         /// case-sensitive string equality.
         /// </summary>
-        private static bool GetRkInformationDicWithDisplayNames(RegistryKey registryKey, string displayName)
+        private static bool HasProgramWithDisplayName(RegistryKey registryKey, string displayName)
         {
             try
             {
@@ -175,7 +175,7 @@ namespace InstalledPrograms
         }
 
         /// <summary>
-        /// Gets the name of the rk information dic with display.
+        /// Determines whether a filtered program with the display name is installed.
         /// </summary>
         /// <param name="displayName">The display name.</param>
         /// <returns></returns>
@@ -190,7 +190,7 @@ namespace InstalledPrograms
                 {
                     // Lookup goes through the same filter as GetInstalledPrograms, so a program
                     // from another publisher or a hidden one reads as not installed.
-                    findControl = GetRkInformationDicWithDisplayNames(lKm, displayName);
+                    findControl = HasProgramWithDisplayName(lKm, displayName);
                     if (findControl)
                     {
                         return true;
@@ -205,26 +205,26 @@ namespace InstalledPrograms
         }
 
         /// <summary>
-        /// Gets the rk information dic in LCM.
+        /// Gets the filtered installed programs, keyed by display name.
         /// </summary>
         /// <returns></returns>
         internal static Dictionary<string, InstalledProgram> GetInstalledPrograms()
         {
             // Created before the try so callers always get a dictionary, possibly partial or
             // empty.
-            Dictionary<string, InstalledProgram> rkInformationDic = new Dictionary<string, InstalledProgram>();
+            Dictionary<string, InstalledProgram> programs = new Dictionary<string, InstalledProgram>();
             try
             {
                 using (RegistryKey lKm = Registry.LocalMachine.OpenSubKey(StringResources.GetString(573)))
                 {
-                    ReadRegistryInformationInLCM(lKm, rkInformationDic);
+                    ReadRegistryInformationInLCM(lKm, programs);
                 }
             }
             catch (Exception ex)
             {
                 Logger.WriteLog(StringResources.GetString(212), StringResources.GetString(721), ex.Message, LogLevel.Error);
             }
-            return rkInformationDic;
+            return programs;
         }
 
         /// <summary>
