@@ -22,10 +22,10 @@ namespace InstalledPrograms
         static EmbeddedAssemblyLoader()
         {
             // This will handle looking for embedded resources.
-            System.AppDomain.CurrentDomain.ResourceResolve += new ResolveEventHandler(CurrentDomain_ResourceResolve);
+            AppDomain.CurrentDomain.ResourceResolve += CurrentDomain_ResourceResolve;
 
             // This will handle resolving embedded dependencies.
-            System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+            AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 
             // Get the current executing assembly.
             Assembly eea = Assembly.GetExecutingAssembly();

@@ -25,7 +25,7 @@ namespace InstalledPrograms
                 path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 if (!Directory.Exists(Path.Combine(path, StringResources.GetString(3335))))
                 {
-                    DirectoryInfo Dir = Directory.CreateDirectory(Path.Combine(path, StringResources.GetString(3335)));
+                    Directory.CreateDirectory(Path.Combine(path, StringResources.GetString(3335)));
                 }
 
                 if (Directory.Exists(Path.Combine(path, StringResources.GetString(3335))))
@@ -90,7 +90,7 @@ namespace InstalledPrograms
                 {
                     // Only the first 2048 bytes are read; a header beyond that gives a wrong
                     // offset or throws, falling back to now.
-                    int readStream = Stream.Read(buffer, 0, 2048);
+                    Stream.Read(buffer, 0, 2048);
                 }
 
                 int i = BitConverter.ToInt32(buffer, PEHeaderOffset);

@@ -52,7 +52,7 @@ namespace InstalledPrograms
                     string ConfigPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
                         StringResources.GetString(1011));
 
-                    if (System.IO.File.Exists(ConfigPath))
+                    if (File.Exists(ConfigPath))
                     {
                         StringBuilder Data = new StringBuilder(255);
                         // Reads at most 255 characters; a missing key yields the empty default.
@@ -220,7 +220,7 @@ namespace InstalledPrograms
                     // leading characters as the end of the path.
                     string ExeFilePath = UninstallCommand.Substring(1, ExeIndex + 3);
 
-                    if (System.IO.File.Exists(ExeFilePath))
+                    if (File.Exists(ExeFilePath))
                     {
                         Process Uninstaller = new Process();
                         Uninstaller.StartInfo.FileName = ExeFilePath;
@@ -234,10 +234,8 @@ namespace InstalledPrograms
                     }
                     else
                     {
-                        string Message = Messages.FormatMessage(ProductKey);
-
                         Logger.WriteLog(StringResources.GetString(355), StringResources.GetString(2375),
-                            Message,
+                            Messages.FormatMessage(ProductKey),
                             LogLevel.Error);
                     }
                 }
@@ -274,9 +272,6 @@ namespace InstalledPrograms
 
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            string ClassName = StringResources.GetString(1159);
-            string Func = StringResources.GetString(2453);
-            string Msg = StringResources.GetString(2518);
             string Param;
             // ExceptionObject can be a non-Exception object, so it is logged with ToString.
             if (e.ExceptionObject != null)
@@ -288,7 +283,8 @@ namespace InstalledPrograms
                 Param = "";
             }
 
-            Logger.WriteLog(ClassName, Func, Msg + Param, LogLevel.Error);
+            Logger.WriteLog(StringResources.GetString(1159), StringResources.GetString(2453),
+                StringResources.GetString(2518) + Param, LogLevel.Error);
         }
     }
 }

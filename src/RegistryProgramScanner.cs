@@ -185,13 +185,11 @@ namespace InstalledPrograms
             // installed.
             try
             {
-                bool findControl = false;
                 using (RegistryKey lKm = Registry.LocalMachine.OpenSubKey(StringResources.GetString(573)))
                 {
                     // Lookup goes through the same filter as GetInstalledPrograms, so a program
                     // from another publisher or a hidden one reads as not installed.
-                    findControl = HasProgramWithDisplayName(lKm, displayName);
-                    if (findControl)
+                    if (HasProgramWithDisplayName(lKm, displayName))
                     {
                         return true;
                     }
